@@ -1,0 +1,94 @@
+// Stand-in for the FangPage framework: only the members the pages call; ZXing.Net draws the codes.
+using System;
+using System.Drawing;
+using System.IO;
+using System.Web;
+using ZXing;
+using ZXing.Common;
+using ZXing.QrCode;
+using ZXing.QrCode.Internal;
+
+namespace FangPage.Common
+{
+    public class FPRequest
+    {
+        public static string GetString(string name)
+        {
+            return HttpContext.Current.Request.QueryString[name] ?? "";
+        }
+
+        public static int GetInt(string name, int defaultValue = 0)
+        {
+            int value;
+            return int.TryParse(GetString(name), out value) ? value : defaultValue;
+        }
+    }
+
+    public class FPFile
+    {
+        public static string GetMapPath(string path)
+        {
+            return Path.Combine(HttpContext.Current.Request.PhysicalApplicationPath, path.TrimStart('/', '\\'));
+        }
+    }
+}
+
+namespace FangPage.MVC
+{
+    public class FPCode
+    {
+        public static Image CreateBarCode(string content, string type, int width, int height)
+        {
+            BarcodeFormat format;
+            if (!Enum.TryParse(type, true, out format))
+            {
+                format = BarcodeFormat.CODE_128;
+            }
+            EncodingOptions options = new EncodingOptions { Width = width, Height = height > 0 ? height : 60 };
+            return new BarcodeWriter { Format = format, Options = options }.Write(content);
+        }
+
+        public static Image CreateQRCode(string content, string logo, int width, int height, int margin, int logoop)
+        {
+            if (width == 0)
+            {
+                width = height == 0 ? 200 : height;
+            }
+            if (height == 0)
+            {
+                height = width;
+            }
+            bool hasLogo = File.Exists(logo);
+            QrCodeEncodingOptions options = new QrCodeEncodingOptions { CharacterSet = "UTF-8", Width = width, Height = height };
+            if (margin >= 0)
+            {
+                options.Margin = margin;
+            }
+            if (hasLogo)
+            {
+                options.ErrorCorrection = ErrorCorrectionLevel.H;
+            }
+            Bitmap code = new BarcodeWriter { Format = BarcodeFormat.QR_CODE, Options = options }.Write(content);
+            if (hasLogo)
+            {
+                int side = Math.Min(code.Width, code.Height) / 5;
+                using (Image source = Image.FromFile(logo))
+                using (Bitmap mark = new Bitmap(source, side, side))
+                using (Graphics g = Graphics.FromImage(code))
+                {
+                    // libgdiplus does not blend through a ColorMatrix, so the opacity goes into each pixel's alpha.
+                    for (int x = 0; logoop > 0 && logoop < 100 && x < side; x++)
+                    {
+                        for (int y = 0; y < side; y++)
+                        {
+                            Color c = mark.GetPixel(x, y);
+                            mark.SetPixel(x, y, Color.FromArgb(c.A * logoop / 100, c));
+                        }
+                    }
+                    g.DrawImage(mark, (code.Width - side) / 2, (code.Height - side) / 2, side, side);
+                }
+            }
+            return code;
+        }
+    }
+}
