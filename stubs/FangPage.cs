@@ -44,30 +44,19 @@ namespace FangPage.MVC
             {
                 format = BarcodeFormat.CODE_128;
             }
-            EncodingOptions options = new EncodingOptions { Width = width, Height = height > 0 ? height : 60 };
-            return new BarcodeWriter { Format = format, Options = options }.Write(content);
+            return new BarcodeWriter { Format = format, Options = new EncodingOptions { Width = width, Height = height > 0 ? height : 60 } }.Write(content);
         }
 
         public static Image CreateQRCode(string content, string logo, int width, int height, int margin, int logoop)
         {
-            if (width == 0)
-            {
-                width = height == 0 ? 200 : height;
-            }
-            if (height == 0)
-            {
-                height = width;
-            }
+            width = width > 0 ? width : height > 0 ? height : 200;
             bool hasLogo = File.Exists(logo);
-            QrCodeEncodingOptions options = new QrCodeEncodingOptions { CharacterSet = "UTF-8", Width = width, Height = height };
+            QrCodeEncodingOptions options = new QrCodeEncodingOptions { CharacterSet = "UTF-8", Width = width, Height = height > 0 ? height : width };
             if (margin >= 0)
             {
                 options.Margin = margin;
             }
-            if (hasLogo)
-            {
-                options.ErrorCorrection = ErrorCorrectionLevel.H;
-            }
+            options.ErrorCorrection = hasLogo ? ErrorCorrectionLevel.H : ErrorCorrectionLevel.L;
             Bitmap code = new BarcodeWriter { Format = BarcodeFormat.QR_CODE, Options = options }.Write(content);
             if (hasLogo)
             {
@@ -76,7 +65,7 @@ namespace FangPage.MVC
                 using (Bitmap mark = new Bitmap(source, side, side))
                 using (Graphics g = Graphics.FromImage(code))
                 {
-                    // libgdiplus does not blend through a ColorMatrix, so the opacity goes into each pixel's alpha.
+                    // libgdiplus ignores a ColorMatrix's alpha: set the pixels' own.
                     for (int x = 0; logoop > 0 && logoop < 100 && x < side; x++)
                     {
                         for (int y = 0; y < side; y++)
