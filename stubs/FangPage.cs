@@ -1,4 +1,4 @@
-// Stand-in for the FangPage framework: only the members the pages call; ZXing.Net draws the codes.
+// Stand-in for the FangPage framework, only the called members; ZXing.Net draws.
 using System;
 using System.Drawing;
 using System.IO;
