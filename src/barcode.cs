@@ -29,6 +29,7 @@ namespace FP_Code.Controller
             Image img = FPCode.CreateBarCode(content, type, width, height);
             MemoryStream ms = new MemoryStream();
             img.Save(ms, ImageFormat.Png);
+            img.Dispose();
             byte[] result = ms.ToArray();
             // Clearing drops any page output buffered so far. Without it, the PNG bytes would be
             // preceded by other content and the image would not decode.

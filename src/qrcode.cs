@@ -42,6 +42,7 @@ namespace FP_Code.Controller
             }
             MemoryStream ms = new MemoryStream();
             img.Save(ms, ImageFormat.Png);
+            img.Dispose();
             byte[] result = ms.ToArray();
             Response.ClearContent();
             Response.ContentType = "image/png";
